@@ -134,5 +134,46 @@ namespace ODB_selvavan.Tests
                 await Post("DeleteMessage", ("IdcanMessage", badId));
             }
         }
+
+        [Fact]
+        public async Task IndexListsManufacturersAndModels()
+        {
+            string name = Unique();
+            string modelId = await AddModel(name);
+            string page = await client.GetStringAsync("/");
+            Assert.Contains(name + " <input type=\"hidden\" name=\"IdManufacturer\"", page);
+            Assert.Contains($"/Home/Events/{modelId}\">{name}</a> {name} 2020 500", page);
+        }
+
+        [Fact]
+        public async Task CANMessageListsMessages()
+        {
+            string function = Unique();
+            await AddMessage(function);
+            Assert.Contains($"291 FF {function} 1", await client.GetStringAsync("/Home/CANMessage"));
+        }
+
+        [Fact]
+        public async Task EventsListsTheMappedAndOffersTheUnusedMessages()
+        {
+            string modelId = await AddModel(Unique());
+            string mapped = Unique(), unused = Unique();
+            await Post("AddEvent", ("ModelIdModel", modelId), ("CanmessageIdcanMessage", await AddMessage(mapped)));
+            await AddMessage(unused);
+
+            string page = await client.GetStringAsync("/Home/Events/" + modelId);
+            Assert.Contains($"291 {mapped} <input", page);
+            Assert.Contains($"291 {unused}</option>", page);
+            Assert.DoesNotContain($"291 {mapped}</option>", page);
+        }
+
+        [Theory]
+        [InlineData("/Home/Login", "name=\"Password\"")]
+        [InlineData("/Home/Privacy", "<h1>Privacy</h1>")]
+        [InlineData("/Home/Events/-1", "Request ID: 00-")]
+        public async Task PagesRender(string path, string expected)
+        {
+            Assert.Contains(expected, await (await client.GetAsync(path)).Content.ReadAsStringAsync());
+        }
     }
 }
