@@ -9,6 +9,7 @@ namespace ODB_selvavan
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Services.AddControllersWithViews();
+            builder.Services.AddAuthentication("Cookies").AddCookie(o => o.LoginPath = "/Home/Login");
 
             var app = builder.Build();
             app.UseExceptionHandler("/Home/Error");

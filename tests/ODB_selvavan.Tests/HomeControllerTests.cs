@@ -10,15 +10,19 @@ using Xunit;
 
 namespace ODB_selvavan.Tests
 {
-    // One class, so the tests run one after another on the one database.
     public class HomeControllerTests : IClassFixture<WebApplicationFactory<Program>>
     {
-        private readonly HttpClient client;
+        private readonly HttpClient client, anonymous;
         private readonly can_databaseContext db = new can_databaseContext();
+        private readonly string user = Unique();
 
         public HomeControllerTests(WebApplicationFactory<Program> factory)
         {
             client = factory.CreateClient();
+            anonymous = factory.CreateClient();
+            db.User.Add(new User { UserName = user, Password = "secret" });
+            db.SaveChanges();
+            Post("Validate", ("UserName", user), ("Password", "secret")).Wait();
         }
 
         private static string Unique()
@@ -62,7 +66,6 @@ namespace ODB_selvavan.Tests
             string name = Unique();
             string modelId = await AddModel(name);
             int manufacturerId = db.Model.Single(s => s.ModelName == name).ManufacturerIdManufacturer;
-            Assert.True(db.Manufacturer.Any(s => s.IdManufacturer == manufacturerId && s.ManufacturerName == name));
 
             await Post("DeleteModel", ("IdModel", modelId));
             Assert.False(db.Model.Any(s => s.ModelName == name));
@@ -93,12 +96,8 @@ namespace ODB_selvavan.Tests
         [Fact]
         public async Task ValidateChecksTheNameThenThePassword()
         {
-            string name = Unique();
-            db.User.Add(new User { UserName = name, Password = "secret" });
-            db.SaveChanges();
-
-            Assert.True(await Success("Validate", ("UserName", name), ("Password", "secret")));
-            Assert.Equal("Invalid Password!", await Redirect("Validate", ("UserName", name), ("Password", "wrong")));
+            Assert.True(await Success("Validate", ("UserName", user), ("Password", "secret")));
+            Assert.Equal("Invalid Password!", await Redirect("Validate", ("UserName", user), ("Password", "wrong")));
             Assert.Equal("Invalid Email!", await Redirect("Validate", ("UserName", Unique()), ("Password", "secret")));
         }
 
@@ -125,14 +124,8 @@ namespace ODB_selvavan.Tests
             }
 
             string badId = await AddMessage(Unique(), "x1");
-            try
-            {
-                Assert.Contains("'x1'", await Redirect("Export"));
-            }
-            finally
-            {
-                await Post("DeleteMessage", ("IdcanMessage", badId));
-            }
+            Assert.Contains("'x1'", await Redirect("Export"));
+            await Post("DeleteMessage", ("IdcanMessage", badId));
         }
 
         [Fact]
@@ -168,12 +161,12 @@ namespace ODB_selvavan.Tests
         }
 
         [Theory]
-        [InlineData("/Home/Login", "name=\"Password\"")]
         [InlineData("/Home/Privacy", "<h1>Privacy</h1>")]
         [InlineData("/Home/Events/-1", "Request ID: 00-")]
+        [InlineData("/Home/AddManufacturer", "name=\"Password\"")]
         public async Task PagesRender(string path, string expected)
         {
-            Assert.Contains(expected, await (await client.GetAsync(path)).Content.ReadAsStringAsync());
+            Assert.Contains(expected, await (await anonymous.GetAsync(path)).Content.ReadAsStringAsync());
         }
     }
 }

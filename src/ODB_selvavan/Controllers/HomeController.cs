@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Security.Claims;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using ODB_selvavan.Models;
@@ -82,6 +85,7 @@ namespace ODB_selvavan.Controllers
             {
                 if (q.Where(s => s.Password == user.Password).Any())
                 {
+                    HttpContext.SignInAsync(new ClaimsPrincipal(new ClaimsIdentity("Cookies"))).Wait();
                     return Json(new { success = true, redirect = "Login Successfull!" });  
                 }
                 else
@@ -183,6 +187,7 @@ namespace ODB_selvavan.Controllers
 
         }
 
+        [Authorize]
         public async Task<ActionResult> AddManufacturerAsync(Manufacturer manufacturer)
         {
             db.Manufacturer.Add(manufacturer);
@@ -190,6 +195,7 @@ namespace ODB_selvavan.Controllers
             return Json(new { success = true, redirect = manufacturer.IdManufacturer });
         }
 
+        [Authorize]
         public async Task<ActionResult> DeleteManufacturerAsync(Manufacturer manufacturer)
         {
             db.Manufacturer.Remove(manufacturer);
@@ -197,6 +203,7 @@ namespace ODB_selvavan.Controllers
             return Json(new { success = true, redirect = manufacturer.IdManufacturer });
         }
 
+        [Authorize]
         public async Task<ActionResult> AddModelAsync(Model model)
         {
             db.Model.Add(model);
@@ -204,6 +211,7 @@ namespace ODB_selvavan.Controllers
             return Json(new { success = true, redirect = model.IdModel });
         }
         
+        [Authorize]
         public async Task<ActionResult> DeleteModel(Model model)
         {
             try
@@ -221,6 +229,7 @@ namespace ODB_selvavan.Controllers
 
         }
 
+        [Authorize]
         public async Task<ActionResult> AddMessageAsync(Canmessage canmessage)
         {
             db.Canmessage.Add(canmessage);
@@ -228,6 +237,7 @@ namespace ODB_selvavan.Controllers
             return Json(new { success = true, redirect = canmessage.Function });
         }
 
+        [Authorize]
         public async Task<ActionResult> DeleteMessageAsync(Canmessage canmessage)
         {
             db.Canmessage.Remove(canmessage);
@@ -235,6 +245,7 @@ namespace ODB_selvavan.Controllers
             return Json(new { success = true, redirect = canmessage.Function });
         }
 
+        [Authorize]
         public async Task<ActionResult> AddEventAsync(Eventmap eventrecord)
         {
             db.Eventmap.Add(eventrecord);
@@ -242,6 +253,7 @@ namespace ODB_selvavan.Controllers
             return Json(new { success = true, redirect = eventrecord.IdEventMap });
         }
 
+        [Authorize]
         public async Task<ActionResult> DeleteEventAsync(Eventmap eventrecord)
         {
             db.Eventmap.Remove(eventrecord);
