@@ -64,8 +64,8 @@ namespace ODB_selvavan.Controllers
 
             List<Eventmap> events = db.Eventmap.Where(s => s.ModelIdModel == model.IdModel).ToList<Eventmap>();
 
-            int[] available_msg_id = db.Eventmap.Where(s => s.ModelIdModel == model.IdModel).Select(s => s.CanmessageIdcanMessage).ToArray<int>();
-            List<Canmessage> unused_canMessages = db.Canmessage.Where(p => available_msg_id.Contains(p.IdcanMessage) == false).ToList<Canmessage>();
+            int[] used_msg_id = db.Eventmap.Where(s => s.ModelIdModel == model.IdModel).Select(s => s.CanmessageIdcanMessage).ToArray<int>();
+            List<Canmessage> unused_canMessages = db.Canmessage.Where(p => used_msg_id.Contains(p.IdcanMessage) == false).ToList<Canmessage>();
 
             List<Canmessage> canMessages = db.Canmessage.ToList<Canmessage>();
             Console.WriteLine(canMessages.Count());
