@@ -218,10 +218,10 @@ namespace ODB_selvavan.Controllers
             {
                 db.Model.Remove(model);
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
-                System.Console.WriteLine("##########################################");
-                System.Console.WriteLine(e.StackTrace);                
+                Console.WriteLine("##########################################");
+                Console.WriteLine(e.StackTrace);                
             }
 
             await db.SaveChangesAsync();
